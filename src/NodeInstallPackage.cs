@@ -1,0 +1,149 @@
+using Core.DataAccess.Model;
+using Core.Framework;
+using DotNetty.IQueue;
+using Local.Interface;
+using Dapper;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+namespace Local.Implement
+{
+    public class NodeInstallPackage : INodeInstallPackage
+    {
+        IDBFactory iDBFactory;
+
+        IProducter iProducter;
+        public NodeInstallPackage(IDBFactory iDBFactory, IProducter producter)
+        {
+            this.iDBFactory = iDBFactory;
+            this.iProducter = producter;
+        }
+        public MethodResult<int> Add(NodePackage function)
+        {
+            MethodResult<int> result = new MethodResult<int>();
+            using (var conn = iDBFactory.Create())
+            {
+                try
+                {
+                    var id = conn.Insert<NodePackage>(function);
+                    if (id > 0)
+                    {
+                        result.IsFinished = true;
+                        result.Data = id.Value;
+                    }
+                    else
+                    {
+                        result.Discription = "系统异常";
+                    }
+                }
+                catch (Exception ex)
+                {
+                    result.Discription = ex.Message;
+                }
+            }
+            return result;
+        }
+
+        public MethodResult<Pagination> GetNodePackageList(Pagination pagination)
+        {
+            MethodResult<Pagination> result = new MethodResult<Pagination>();
+            using (var conn = iDBFactory.Create())
+            {
+                try
+                {
+                    var queryData = conn.Query<NodePackage>("select * from [cloud].[NodePackage]");
+                    pagination.Data = queryData;
+                    pagination.records = conn.RecordCount<NodePackage>();
+                    result.IsFinished = true;
+                    result.Data = pagination;
+                }
+                catch (Exception ex)
+                {
+                    result.Discription = ex.Message;
+                }
+            }
+            return result;
+        }
+
+        public void InstallError(int id)
+        {
+            using (var conn = iDBFactory.Create())
+            {
+                try
+                {
+                    conn.Execute("update [cloud].[NodePackage] set isInstallComplete = 0, reTryCount +=1,lastReTryTime = getdate() where id = @id", new { id = id });
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        public void InstallSuccess(int id)
+        {
+            using (var conn = iDBFactory.Create())
+            {
+                try
+                {
+                    conn.Execute("update [cloud].[NodePackage] set isInstallComplete = 1,lastReTryTime = getdate() where id = @id", new { id = id });
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        public void InstallPackages(params string[] packages)
+        {
+            if (packages.Length > 0)
+            {
+                using ( var conn = iDBFactory.Create())
+                {
+                    foreach (var item in packages)
+                    {
+                        if (item == null || !Regex.IsMatch(item, @"^[A-Za-z0-9@/._~^+:\-]+$"))
+                        {
+                            continue;
+                        }
+                        var drName = string.Empty;
+                        var version = string.Empty;
+                        if (item.IndexOf("@") > -1)
+                        {
+                            var split= item.Split("@");
+                            drName = split[0];
+                            version = split[1];
+                        }
+                        else
+                        {
+                            drName = item;
+                        }
+                        var data = conn.QueryFirstOrDefault<NodePackage>("select id from [cloud].[NodePackage] where drName= @drName and packageName=@packageName and version=@version",new { drName = item , packageName=drName , version= version });
+                        if (data == null)
+                        {
+                            var function = new NodePackage();
+                            function.drName = item;
+                            function.packageName = drName;
+                            function.version=version;
+                            function.reTryCount = 0;
+                            function.isInstallComplete = false;
+                            var id = conn.Insert<NodePackage>(function);
+                            if (id > 0)
+                            {
+                                string commond = string.Empty;
+                                if (!string.IsNullOrWhiteSpace(function.version))
+                                {
+                                    commond = $"npm i {function.drName}@npm:{function.packageName}@{function.version}";
+                                }
+                                else {
+                                    commond = $"npm i {function.packageName}";
+                                }
+                                iProducter.PublishAsync("installpackage", new KeyValuePair<string, string>(id.ToString(), commond), true);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}
