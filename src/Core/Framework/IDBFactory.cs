@@ -1,0 +1,8 @@
+using System.Data;
+namespace Core.Framework
+{
+    public interface IDBFactory
+    {
+        IDbConnection Create();
+    }
+}
