@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 public class QueueStandIn : IProducter
 {
-    readonly Dictionary<string, List<KeyValuePair<string, string>>> topics = new Dictionary<string, List<KeyValuePair<string, string>>>();
+    readonly Dictionary<string, List<KeyValuePair<string, string>>> topics = new();
 
     public Task PublishAsync(string topic, KeyValuePair<string, string> message, bool persistent)
     {
