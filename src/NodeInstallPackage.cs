@@ -108,11 +108,10 @@ namespace Local.Implement
                         }
                         var drName = string.Empty;
                         var version = string.Empty;
-                        if (item.IndexOf("@") > -1)
+                        if (item.IndexOf("@", 1) > -1)
                         {
-                            var split= item.Split("@");
-                            drName = split[0];
-                            version = split[1];
+                            drName = item.Substring(0, item.IndexOf("@", 1));
+                            version = item.Substring(item.IndexOf("@", 1) + 1);
                         }
                         else
                         {
@@ -133,7 +132,7 @@ namespace Local.Implement
                                 string commond = string.Empty;
                                 if (!string.IsNullOrWhiteSpace(function.version))
                                 {
-                                    commond = $"npm i {function.drName}@npm:{function.packageName}@{function.version}";
+                                    commond = $"npm i {function.packageName}@npm:{function.packageName}@{function.version}";
                                 }
                                 else {
                                     commond = $"npm i {function.packageName}";

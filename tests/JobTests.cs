@@ -96,10 +96,10 @@ public class JobTests
     public void InstallPackagesStoresAndPublishesEachNewValidSpecOnce()
     {
         var packages = new NodeInstallPackage(database, queue);
-        packages.InstallPackages("lodash", "not valid!", null, "left-pad@1.3.0");
+        packages.InstallPackages("lodash", "not valid!", null, "left-pad@1.3.0", "@types/node@18.0.0");
         packages.InstallPackages("lodash");
-        Assert.Equal(new[] { KeyValuePair.Create("1", "npm i lodash"), KeyValuePair.Create("2", "npm i left-pad@1.3.0@npm:left-pad@1.3.0") }, queue.Take("installpackage"));
-        Assert.Equal("lodash lodash ,left-pad@1.3.0 left-pad 1.3.0", string.Join(",", Rows<NodePackage>(packages.GetNodePackageList(new Pagination())).Select(p => $"{p.drName} {p.packageName} {p.version}")));
+        Assert.Equal(new[] { KeyValuePair.Create("1", "npm i lodash"), KeyValuePair.Create("2", "npm i left-pad@npm:left-pad@1.3.0"), KeyValuePair.Create("3", "npm i @types/node@npm:@types/node@18.0.0") }, queue.Take("installpackage"));
+        Assert.Equal("lodash lodash ,left-pad@1.3.0 left-pad 1.3.0,@types/node@18.0.0 @types/node 18.0.0", string.Join(",", Rows<NodePackage>(packages.GetNodePackageList(new Pagination())).Select(p => $"{p.drName} {p.packageName} {p.version}")));
     }
 
     [Fact]
