@@ -108,10 +108,11 @@ namespace Local.Implement
                         }
                         var drName = string.Empty;
                         var version = string.Empty;
-                        if (item.IndexOf("@", 1) > -1)
+                        var at = item.IndexOf("@", 1);
+                        if (at > -1)
                         {
-                            drName = item.Substring(0, item.IndexOf("@", 1));
-                            version = item.Substring(item.IndexOf("@", 1) + 1);
+                            drName = item.Substring(0, at);
+                            version = item.Substring(at + 1);
                         }
                         else
                         {
