@@ -130,15 +130,15 @@ namespace Local.Implement
                             var id = conn.Insert<NodePackage>(function);
                             if (id > 0)
                             {
-                                string commond = string.Empty;
+                                string command = string.Empty;
                                 if (!string.IsNullOrWhiteSpace(function.version))
                                 {
-                                    commond = $"npm i {function.packageName}@npm:{function.packageName}@{function.version}";
+                                    command = $"npm i {function.packageName}@npm:{function.packageName}@{function.version}";
                                 }
                                 else {
-                                    commond = $"npm i {function.packageName}";
+                                    command = $"npm i {function.packageName}";
                                 }
-                                iProducter.PublishAsync("installpackage", new KeyValuePair<string, string>(id.ToString(), commond), true);
+                                iProducter.PublishAsync("installpackage", new KeyValuePair<string, string>(id.ToString(), command), true);
                             }
                         }
                     }
