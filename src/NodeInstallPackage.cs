@@ -19,14 +19,14 @@ namespace Local.Implement
             this.iDBFactory = iDBFactory;
             this.iProducter = producter;
         }
-        public MethodResult<int> Add(NodePackage function)
+        public MethodResult<int> Add(NodePackage package)
         {
             MethodResult<int> result = new MethodResult<int>();
             using (var conn = iDBFactory.Create())
             {
                 try
                 {
-                    var id = conn.Insert<NodePackage>(function);
+                    var id = conn.Insert<NodePackage>(package);
                     if (id > 0)
                     {
                         result.IsFinished = true;
@@ -121,22 +121,22 @@ namespace Local.Implement
                         var data = conn.QueryFirstOrDefault<NodePackage>("select id from [cloud].[NodePackage] where drName= @drName and packageName=@packageName and version=@version",new { drName = item , packageName=drName , version= version });
                         if (data == null)
                         {
-                            var function = new NodePackage();
-                            function.drName = item;
-                            function.packageName = drName;
-                            function.version=version;
-                            function.reTryCount = 0;
-                            function.isInstallComplete = false;
-                            var id = conn.Insert<NodePackage>(function);
+                            var package = new NodePackage();
+                            package.drName = item;
+                            package.packageName = drName;
+                            package.version=version;
+                            package.reTryCount = 0;
+                            package.isInstallComplete = false;
+                            var id = conn.Insert<NodePackage>(package);
                             if (id > 0)
                             {
                                 string command = string.Empty;
-                                if (!string.IsNullOrWhiteSpace(function.version))
+                                if (!string.IsNullOrWhiteSpace(package.version))
                                 {
-                                    command = $"npm i {function.packageName}@npm:{function.packageName}@{function.version}";
+                                    command = $"npm i {package.packageName}@npm:{package.packageName}@{package.version}";
                                 }
                                 else {
-                                    command = $"npm i {function.packageName}";
+                                    command = $"npm i {package.packageName}";
                                 }
                                 iProducter.PublishAsync("installpackage", new KeyValuePair<string, string>(id.ToString(), command), true);
                             }

@@ -4,7 +4,7 @@ namespace Local.Interface
 {
     public interface INodeInstallPackage
     {
-        MethodResult<int> Add(NodePackage function);
+        MethodResult<int> Add(NodePackage package);
         MethodResult<Pagination> GetNodePackageList(Pagination pagination);
         void InstallError(int id);
         void InstallSuccess(int id);
