@@ -106,24 +106,24 @@ namespace Local.Implement
                         {
                             continue;
                         }
-                        var drName = string.Empty;
+                        var packageName = string.Empty;
                         var version = string.Empty;
                         var at = item.IndexOf("@", 1);
                         if (at > -1)
                         {
-                            drName = item.Substring(0, at);
+                            packageName = item.Substring(0, at);
                             version = item.Substring(at + 1);
                         }
                         else
                         {
-                            drName = item;
+                            packageName = item;
                         }
-                        var data = conn.QueryFirstOrDefault<NodePackage>("select id from [cloud].[NodePackage] where drName= @drName and packageName=@packageName and version=@version",new { drName = item , packageName=drName , version= version });
+                        var data = conn.QueryFirstOrDefault<NodePackage>("select id from [cloud].[NodePackage] where drName= @drName and packageName=@packageName and version=@version",new { drName = item , packageName=packageName , version= version });
                         if (data == null)
                         {
                             var package = new NodePackage();
                             package.drName = item;
-                            package.packageName = drName;
+                            package.packageName = packageName;
                             package.version=version;
                             package.reTryCount = 0;
                             package.isInstallComplete = false;
